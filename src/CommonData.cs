@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TorsaVel;
+using GameY;
 using LitJson;
 using Random = UnityEngine.Random;
 

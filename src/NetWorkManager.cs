@@ -77,7 +77,7 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
             {
                 InvokeRepeating("HeartSend", HeartInterval, HeartInterval);
             }
-            receiveThread = new Thread(new ThreadStart(this.ReceiveSocket));
+            receiveThread = new Thread(new ThreadStart(this.ReceiveLoop));
             receiveThread.IsBackground = true;
             receiveThread.Start();
         }
@@ -165,6 +165,19 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
     }
 
     ///***************************以上是网络连接相关
+    //断开连接后Receive会抛出异常，线程在此结束
+    void ReceiveLoop()
+    {
+        try
+        {
+            ReceiveSocket();
+        }
+        catch (Exception E)
+        {
+            Debug.Log(E);
+        }
+    }
+
     void ReceiveSocket()
     {
         //这里是接收的数据

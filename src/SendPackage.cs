@@ -101,6 +101,11 @@ public class SendPackage
         }
 
         Send();
+        if (save)
+        {
+            saveID = id;
+            saveEvent = right;
+        }
     }
     public void SendAgain()
     {

@@ -1,0 +1,5 @@
+public interface ManagerInterface
+{
+    void Init();
+    void ClearEvent();
+}

@@ -1,0 +1,5 @@
+public class NetData
+{
+    public static bool Connected;
+    public static PlayerBase playerData;
+}
