@@ -63,6 +63,7 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
         {
             Debug.Log(E);
             DCAgent.reportError("连接游戏服务器错误!", E.Message);
+            client.Close();
             client = null;
             UIBase<ConnectPanel>.instance.TimeOut();
             return;
@@ -77,9 +78,9 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
             {
                 InvokeRepeating("HeartSend", HeartInterval, HeartInterval);
             }
-            receiveThread = new Thread(new ThreadStart(this.ReceiveLoop));
+            receiveThread = new Thread(new ParameterizedThreadStart(this.ReceiveLoop));
             receiveThread.IsBackground = true;
-            receiveThread.Start();
+            receiveThread.Start(client);
         }
     }
 
@@ -166,11 +167,11 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
 
     ///***************************以上是网络连接相关
     //断开连接后Receive会抛出异常，线程在此结束
-    void ReceiveLoop()
+    void ReceiveLoop(object receiveClient)
     {
         try
         {
-            ReceiveSocket();
+            ReceiveSocket((Socket)receiveClient);
         }
         catch (Exception E)
         {
@@ -178,7 +179,7 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
         }
     }
 
-    void ReceiveSocket()
+    void ReceiveSocket(Socket receiveClient)
     {
         //这里是接收的数据
         byte[] tmp_recvBytes = new byte[256 * 512];
@@ -197,10 +198,10 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
         {
             if (end_pos == tmp_recv_size || (start_pos == -1 && tmp_recv_size - end_pos < 8))
             {
-                int recvLength = client.Receive(tmp_recvBuffer, tmp_recvBuffer.Length, 0);
+                int recvLength = receiveClient.Receive(tmp_recvBuffer, tmp_recvBuffer.Length, 0);
                 if (recvLength <= 0)
                 {
-                    continue;
+                    return;
                 }
                 if (start_pos == -1 && end_pos == tmp_recv_size)
                 {
@@ -243,7 +244,7 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
                 if (packet_size < 0)
                 {
                     //包大小无效，数据流已无法解析，关闭连接
-                    Socket socket = client;
+                    Socket socket = receiveClient;
                     if (socket != null)
                     {
                         socket.Close();
@@ -370,10 +371,14 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
     void Analyse(byte[] recvBytes)
     {
         ReceiveParse rp = new ReceiveParse(recvBytes);
-        receiveList.Add(rp);
+        lock (receiveList)
+        {
+            receiveList.Add(rp);
+        }
     }
     void Update()
     {
+        lock (receiveList)
         if (receiveList.Count > 0)
         {
             if (receiveList[0].protocolID == SM_PROTOCOL)

@@ -240,9 +240,9 @@ public class SkillData : SkillBase
 			string[] a = ac.Split('@');
 			ParseRelease(a[0]);
 			ParseFunction(a[1]);
+			ParseCamera(a[4]);
 			ParseResult(a[2]);
 			ParseSpecial(a[3]);
-			ParseCamera(a[4]);
 			ParseAudio(a[5]);
 		}
 	}
@@ -347,7 +347,7 @@ public class SkillData : SkillBase
 		}
 		i++;
 		effectPart.endTime = float.Parse(spl[i]);
-		// The two camera fields are read only if cameraPart.index is already set when this runs.
+		// The two camera fields are there only when the action has a camera section.
 		if (cameraPart.index != null)
 		{
 			i++;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -63,12 +64,17 @@ public class NetworkTests
     }
 
     [Fact]
-    public void HeartbeatEveryThirtySeconds()
+    public void HeartbeatEveryThirtySecondsAndTheReceiveThreadEndsWhenTheServerCloses()
     {
         using (Scene scene = new Scene())
         {
             Engine.Step(31);
             Assert.Equal(101, new ReceiveParse(scene.Read()).protocolID);
+
+            // A server that closes the connection cleanly ends the receive thread.
+            Thread receive = (Thread)typeof(NetWorkManager).GetField("receiveThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene.Net);
+            scene.peer.Close();
+            Assert.True(receive.Join(2000));
         }
     }
 

@@ -36,6 +36,8 @@ public class TemplateTests
             Assert.Equal(new[] { 0.1f, 0.2f }, skill.functionPart.deltaTime);
             Assert.Equal(0.3f, skill.functionPart.flyTime);
             Assert.Equal(0.8f, skill.effectPart.endTime);
+            Assert.True(skill.effectPart.waitCamera);
+            Assert.Equal((GameY.CameraBack)1, skill.effectPart.cameraBack);
             Assert.Equal(new[] { 0.5f }, skill.specialPart.endTime);
             Assert.Equal(new[] { 0.4f }, skill.cameraPart.BackStay);
             Assert.Equal("snd_effect", skill.audioPart.effectAudio);
