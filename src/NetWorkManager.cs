@@ -91,8 +91,8 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
             CancelInvoke("HeartSend");
             return;
         }
-        SendPackage Send = new SendPackage(CM_HEART);
-        Send.Send();
+        SendPackage send = new SendPackage(CM_HEART);
+        send.Send();
     }
 
     //断开连接
@@ -244,11 +244,7 @@ public class NetWorkManager : ManagerBase<NetWorkManager>, ManagerInterface
                 if (packet_size < 0)
                 {
                     //包大小无效，数据流已无法解析，关闭连接
-                    Socket socket = receiveClient;
-                    if (socket != null)
-                    {
-                        socket.Close();
-                    }
+                    receiveClient.Close();
                     return;
                 }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Net.Sockets;
 using System.Text;
 public class ReceiveParse
 {
