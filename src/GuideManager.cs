@@ -47,13 +47,13 @@ public class GuideManager : ManagerBase<GuideManager>, ManagerInterface
 
     public void LoadXml(params object[] ob)
     {
-        ManagerBase<XmlManager>.instance.RemoveEvent(-80001, LoadXml);
+        ManagerBase<XmlManager>.instance.RemoveEvent(XmlManager.EVENT_LOADED, LoadXml);
         allGuide = new Dictionary<GuideType, Dictionary<int, int>>();
-        var XmlGuide = XmlManager.GetTable(XmlManager.XmlType.guideTemplate);
-        foreach (int index in XmlGuide.Keys)
+        var guideTable = XmlManager.GetTable(XmlManager.XmlType.guideTemplate);
+        foreach (int index in guideTable.Keys)
         {
-            int useType = int.Parse(XmlGuide[index]["trigger_guide"]);
-            int dType = XmlGuide[index].ContainsKey("triggerValue") ? int.Parse(XmlGuide[index]["triggerValue"]) : 0;
+            int useType = int.Parse(guideTable[index]["trigger_guide"]);
+            int triggerValue = guideTable[index].ContainsKey("triggerValue") ? int.Parse(guideTable[index]["triggerValue"]) : 0;
             GuideType GT = (GuideType)useType;
             if (!allGuide.ContainsKey(GT))
             {
@@ -61,11 +61,11 @@ public class GuideManager : ManagerBase<GuideManager>, ManagerInterface
             }
             if (GT == GuideType.Speciel)
             {
-                allGuide[GT].Add(index, dType);
+                allGuide[GT].Add(index, triggerValue);
             }
             else
             {
-                allGuide[GT].Add(dType, index);
+                allGuide[GT].Add(triggerValue, index);
             }
         }
     }
@@ -83,7 +83,7 @@ public class GuideManager : ManagerBase<GuideManager>, ManagerInterface
                     {
                         return;
                     }
-                    DCEvent.onEvent("guideStart", ManagerBase<GuideManager>.instance.nowGuideID + "");
+                    DCEvent.onEvent("guideStart", nowGuideID.ToString());
                     UIBase<GuidePanel>.instance.AnalysisGuide(row["step"], row.ContainsKey("content_i18n") ? row["content_i18n"] : null);
                 }
                 else
@@ -105,8 +105,7 @@ public class GuideManager : ManagerBase<GuideManager>, ManagerInterface
         {
             id = allGuide[type][value];
         }
-        bool returnValue = SaveManager.LoadInt(NetData.playerData.id + "Guide" + id) == 1;
-        return !returnValue;
+        return SaveManager.LoadInt(NetData.playerData.id + "Guide" + id) != 1;
     }
 
     public void SaveGuide()
