@@ -49,7 +49,7 @@ public class BuffData : SkillBase
 			markBuff = bd.markBuff;
 			markTurn = bd.markTurn;
 			icon = bd.icon;
-			this.add = bd.add;
+			add = bd.add;
 			addMax = bd.addMax;
 		}
 		else
@@ -81,23 +81,23 @@ public class BuffData : SkillBase
 		}
 	}
 
-	public BuffData(string tempA1, string tempA2, int l)
+	public BuffData(string buff, string buffValue, int lv)
 	{
-		level = l;
-		var temp1 = tempA1.Split(',');
-		id = int.Parse(temp1[0]);
+		level = lv;
+		var spl = buff.Split(',');
+		id = int.Parse(spl[0]);
 		var temp = XmlManager.GetRow(XmlManager.XmlType.buffTemplate, id);
 
-		// tempA1 is "id,cd,hit,side"; hit is stored in ten-thousandths, so 5000 gives 0.5, and
+		// buff is "id,cd,hit,side"; hit is stored in ten-thousandths, so 5000 gives 0.5, and
 		// side 0 sets isMe.
-		cd = int.Parse(temp1[1]);
+		cd = int.Parse(spl[1]);
 		cdNow = cd;
-		hit = int.Parse(temp1[2]) * 0.0001f;
-		isMe = int.Parse(temp1[3]) == 0;
+		hit = int.Parse(spl[2]) * 0.0001f;
+		isMe = int.Parse(spl[3]) == 0;
 		if (temp.ContainsKey("target"))
 			target = int.Parse(temp["target"]);
 		// target must be read first, because a target of 0 flips the sign of value.
-		value = ValueTool.GetSplitSum(level, tempA2, 10)*(target == 0 ? -1 : 1);
+		value = ValueTool.GetSplitSum(level, buffValue, 10)*(target == 0 ? -1 : 1);
         type = (GameY.BuffType)int.Parse(temp["type_buff"]);
 		if  ( temp.ContainsKey("buff_attribute"))
             attr = (GameY.AttributeType)int.Parse(temp["buff_attribute"]);

@@ -187,11 +187,10 @@ public class SkillData : SkillBase
             buffList = new List<BuffData>();
             // buff is pairs of an "id,cd,hit,side" string and a value string, each pair handed to
             // BuffData.
-            var types = temp["buff"].Split('|');
-            for (int i = 0; i < types.Length; i += 2)
+            var buffs = temp["buff"].Split('|');
+            for (int i = 0; i < buffs.Length; i += 2)
             {
-                var buff = new BuffData(types[i], types[i + 1], level);
-                buffList.Add(buff);
+                buffList.Add(new BuffData(buffs[i], buffs[i + 1], level));
             }
         }
 
